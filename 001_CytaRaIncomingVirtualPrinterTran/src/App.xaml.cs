@@ -4,6 +4,7 @@ using CytaRa.Incoming.VirtualPrinter.TransferApp.Resources;
 using CytaRa.Incoming.VirtualPrinter.TransferApi.Client;
 using CytaRa.Incoming.VirtualPrinter.TransferApi.Contract;
 using System;
+using System.Configuration;
 using System.Globalization;
 using System.IO;
 using System.Threading;
@@ -20,6 +21,7 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp
 
         private void App_Startup(Object sender, StartupEventArgs e)
         {
+            ApiClient = new TransferApiClient(ConfigurationManager.AppSettings["TransferApiUri"]);
             CreateDirectories();
             SetCulture();
             Dispatcher.UnhandledException += OnDispatcherUnhandledException;

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using CytaRa.Incoming.VirtualPrinter.TransferApp.Classes;
+using CytaRa.Incoming.VirtualPrinter.TransferApp.Dialogs;
 using CytaRa.Incoming.VirtualPrinter.TransferApp.Helpers;
 using CytaRa.Incoming.VirtualPrinter.TransferApp.Resources;
 using CytaRa.Incoming.VirtualPrinter.TransferApp.Services;
@@ -94,7 +95,8 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Pages
                     // The wait cursor is dropped before the modal box so the user does not see a
                     // busy cursor while reading it.
                     CursorHelper.RestoreCursor();
-                    this.ShowErrorMessageBox(Texts.Printouts_CorruptPrintoutFound);
+                    this.ShowErrorMessageBox(string.Format(Texts.Printouts_CorruptPrintoutFound,
+                                                           string.Join(", ", corruptPrintouts.Select(x => x.IniFile.Name))));
                 }
 
                 // Also reached when every printout was corrupt: one error box then an info box,
@@ -160,12 +162,11 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Pages
                     storageService.MoveToSentDirectory(printout);
 
                     printoutsTransferred++;
-                    // The label counts whole printouts, unlike the bar, e.g. "1 / 2" while the bar
-                    // is at 3 of 5.
-                    _synchronizationContext.Post(o => lblNumPrintoutsTransferred.Content = string.Format("{0} / {1} {2}",
+                    // The label counts whole printouts, unlike the bar, e.g. "1 of 2 invoices
+                    // transferred" while the bar is at 3 of 5.
+                    _synchronizationContext.Post(o => lblNumPrintoutsTransferred.Content = string.Format(Texts.Transfer_NumPrintoutsTransferredLabel,
                                                                                                          printoutsTransferred,
-                                                                                                         printouts.Count,
-                                                                                                         Texts.Transfer_NumPrintoutsTransferredLabel), filesTransferred);
+                                                                                                         printouts.Count), filesTransferred);
                 }
 
                 // Runs only after every printout is sent and moved; any other exception type
@@ -220,20 +221,37 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Pages
             }
         }
 
+        /// <summary>
+        /// Opens the web address saved as preferred, or the one chosen in the dialog; a cancelled
+        /// dialog opens nothing.
+        /// </summary>
         private async Task OpenWebAsync()
         {
+            var urlName = RegistryHelper.GetPreferredWebUrl();
+            if (string.IsNullOrEmpty(urlName))
+            {
+                var chooseWebUrlWindow = new ChooseWebUrlWindow { Owner = Window.GetWindow(this) };
+                chooseWebUrlWindow.ShowDialog();
+                if (chooseWebUrlWindow.Result == null) return;
+
+                urlName = chooseWebUrlWindow.Result.UrlName;
+                if (chooseWebUrlWindow.Result.AlwaysOpenSelected)
+                    RegistryHelper.SavePreferredWebUrl(urlName);
+            }
+
+            // The configured base address has "invoices/unsent" appended directly, so it needs
+            // a trailing slash.
+            var webUri = ConfigurationManager.AppSettings[urlName + "WebUri"] + "invoices/unsent";
             try
             {
                 CursorHelper.EnableWaitCursor();
-                // The configured base address has "invoices/unsent" appended directly, so it needs
-                // a trailing slash.
-                var startInfo = new ProcessStartInfo(ConfigurationManager.AppSettings["MainwebUri"] + "invoices/unsent");
+                var startInfo = new ProcessStartInfo(webUri);
                 Process.Start(startInfo);
             }
             catch (Exception e)
             {
                 ExceptionHelper.LogAndTryUploadException(e);
-                this.ShowErrorMessageBox(Texts.LaunchWebBrowser_ErrorMessage);
+                this.ShowErrorMessageBox(string.Format(Texts.LaunchWebBrowser_ErrorMessage, webUri));
             }
             finally
             {

@@ -614,22 +614,21 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Services
             }
             catch (IOException ex)
             {
-                // The message names the data directory, not the file being moved.
                 throw new DiskAccessException(
                    string.Format(Texts.Printouts_CannotMoveFile,
-                       ApplicationConstants.VirtualPrinterDataDirectory), ex);
+                       srcFile, dstDir), ex);
             }
             catch (SecurityException ex)
             {
                 throw new DiskAccessException(
                    string.Format(Texts.Printouts_CannotMoveFile,
-                       ApplicationConstants.VirtualPrinterDataDirectory), ex);
+                       srcFile, dstDir), ex);
             }
             catch (UnauthorizedAccessException ex)
             {
                 throw new DiskAccessException(
                    string.Format(Texts.Printouts_CannotMoveFile,
-                       ApplicationConstants.VirtualPrinterDataDirectory), ex);
+                       srcFile, dstDir), ex);
             }
         }
 

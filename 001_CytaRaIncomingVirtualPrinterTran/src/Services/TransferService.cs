@@ -7,6 +7,7 @@ using CytaRa.Incoming.VirtualPrinter.TransferApi.Client;
 using CytaRa.Incoming.VirtualPrinter.TransferApi.Contract.Arguments;
 using CytaRa.Incoming.VirtualPrinter.TransferApi.Contract.Results;
 using CytaRa.Incoming.VirtualPrinter.TransferApi.Contract.Results.Enums;
+using CytaRa.Incoming.VirtualPrinter.TransferApi.Contract.SupportClasses;
 using CytaRa.Incoming.VirtualPrinter.TransferApp.Classes;
 using CytaRa.Incoming.VirtualPrinter.TransferApp.Resources;
 using CytaRa.Incoming.VirtualPrinter.TransferApp.Services.Exceptions;
