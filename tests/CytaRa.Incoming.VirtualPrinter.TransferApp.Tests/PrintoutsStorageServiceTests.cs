@@ -131,6 +131,8 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Tests
         [InlineData("[Document]\nName=bad\n[FileType4]\nFile0=bad.xml\n")]
         [InlineData("[Document]\nTotalPages=1\nName=bad\n[FileType4]\nFile0=bad.xml\n[FileType3]\nCount=1\nFile0=missing.tif\n")]
         [InlineData("this is not an ini file")]
+        [InlineData("[Document]\nTotalPages=1\nName=bad\n[FileType4]\nFile0=bad.xml\n[FileType3]\nCount=two\n")]
+        [InlineData("[Document]\nTotalPages=1\nName=bad\n[FileType4]\nFile0=bad.xml\n[Encryption]\nIV=not base64\n")]
         public void LoadUnsentPrintouts_FlagsCorruptPrintoutsAndLoadsTheRest(string iniText)
         {
             WritePrintout(_userDir, "bad", iniText);
@@ -157,6 +159,21 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Tests
                 Directory.GetFiles(sent).Select(Path.GetFileName).OrderBy(x => x, StringComparer.Ordinal));
             Assert.Empty(Directory.GetFiles(Unsent(_userDir)));
             Assert.True(File.Exists(Path.Combine(_logDir, "a.log")));
+        }
+
+        [Fact]
+        public void MoveToSentDirectory_SentPrintoutsAreNotLoadedAgain()
+        {
+            WritePrintout(_userDir, "a");
+            // A printout in a folder below Unsent would be filed in a Sent folder below Unsent too.
+            var subfolder = Unsent(_userDir, "sub");
+            Directory.CreateDirectory(Unsent(subfolder));
+            WritePrintout(subfolder, "sub");
+
+            foreach (var printout in _service.LoadUnsentPrintouts(false, false))
+                _service.MoveToSentDirectory(printout);
+
+            Assert.Empty(_service.LoadUnsentPrintouts(false, false));
         }
 
         [Fact]
@@ -190,15 +207,29 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Tests
         }
 
         [Fact]
+        public void PurgeUnsentFolders_PassesOverAUserWithoutUnsentFolder()
+        {
+            Directory.Delete(Unsent(_userDir));
+            WritePrintout(_otherUserDir, "theirs");
+            Registry.SetValue(@"HKEY_LOCAL_MACHINE\" + ClientAppKey, "SendBatchesFromAllUsers", 1);
+
+            _service.PurgeUnsentFolders();
+
+            Assert.Empty(Directory.GetFiles(Unsent(_otherUserDir)));
+        }
+
+        [Fact]
         public void DeletePrintout_DeletesEveryFileOfThatPrintoutOnly()
         {
             WritePrintout(_userDir, "a");
+            WritePrintout(_userDir, "ab");
             WritePrintout(_userDir, "b");
 
             _service.DeletePrintout(Unsent(_userDir, "a.ini"));
 
-            Assert.All(Directory.GetFiles(Unsent(_userDir)), x => Assert.StartsWith("b", Path.GetFileName(x)));
-            Assert.Equal(5, Directory.GetFiles(Unsent(_userDir)).Length);
+            var left = Directory.GetFiles(Unsent(_userDir)).Select(Path.GetFileName).ToList();
+            Assert.DoesNotContain(left, x => x.StartsWith("a.") || x.StartsWith("a_"));
+            Assert.Equal(10, left.Count);
         }
     }
 }

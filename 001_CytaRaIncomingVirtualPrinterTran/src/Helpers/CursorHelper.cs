@@ -24,9 +24,8 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Helpers
         /// </summary>
         public static void RestoreCursor()
         {
-            // This sets an arrow override rather than clearing it, so per-control cursors stay
-            // hidden.
-            Mouse.OverrideCursor = Cursors.Arrow;
+            // Clearing the override lets every control show its own cursor again.
+            Mouse.OverrideCursor = null;
         }
     }
 }

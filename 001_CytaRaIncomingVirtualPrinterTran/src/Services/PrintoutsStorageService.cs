@@ -31,7 +31,7 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Services
         #endregion
 
         /// <summary>
-        /// Loads ALL printout files from disk - any and all files which has the extension .ini. 
+        /// Loads ALL printout files from disk - any and all files directly in an Unsent folder which has the extension .ini. 
         /// </summary>
         /// <returns></returns>
         public List<Printout> LoadUnsentPrintouts(bool loadPrintFiles, bool loadLogFiles)
@@ -122,8 +122,8 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Services
                 return new List<Printout>();
             }
 
-            //get ini files
-            var iniFiles = unsentDir.GetFiles("*.ini", SearchOption.AllDirectories);
+            //get ini files; folders below Unsent, such as a Sent folder, are not read
+            var iniFiles = unsentDir.GetFiles("*.ini", SearchOption.TopDirectoryOnly);
 
             //sort ini files by name
             Array.Sort(iniFiles, CompareFileInfo);
@@ -143,7 +143,7 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Services
         {
             //using one source to compute all MD5 hashes, 
             //this way the source needs to be initialized once
-            var md5Source = MD5.Create();
+            using var md5Source = MD5.Create();
 
             //create printout object with empty ini file object
             //fill out the rest of the values as we read the ini file
@@ -167,9 +167,9 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Services
             printout.IniFile.MD5 = md5Source.ComputeHash(printout.IniFile.Data);
             printout.IniFile.Size = printout.IniFile.Data.Length;
 
-            // Only CorruptPrintoutException is turned into a flagged printout. IO and access
-            // errors escape to the public LoadUnsentPrintouts, which wraps them for the whole
-            // load.
+            // Only CorruptPrintoutException, and ArgumentException from a value that is not a whole
+            // number, are turned into a flagged printout. IO and access errors escape to the public
+            // LoadUnsentPrintouts, which wraps them for the whole load.
             try
             {
                 //read the ini file
@@ -259,6 +259,12 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Services
                 // they are still available here.
                 printout.IsCorrupt = true;
                 printout.CorruptPrintoutException = ex;
+                return printout;
+            }
+            catch (ArgumentException ex)
+            {
+                printout.IsCorrupt = true;
+                printout.CorruptPrintoutException = new CorruptPrintoutException("Invalid config value", ex);
                 return printout;
             }
         }
@@ -486,20 +492,28 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Services
         }
 
         /// <summary>
-        /// Extracts the encryption details. This information may not be present.
+        /// Extracts the encryption details. This information may not be present. Throws
+        /// CorruptPrintoutException if a value is not valid base64.
         /// </summary>
         private Printout.EncryptionDetails ExtractEncryptionDetails(IConfig cfg)
         {
             // Missing keys become empty strings, and Convert.FromBase64String of an empty string
-            // gives an empty array. Text that is not valid base64 throws FormatException.
-            return new Printout.EncryptionDetails()
+            // gives an empty array.
+            try
             {
-                PublicEncryption = cfg.Get("PublicEncryption", ""),
-                SessionEncryption = cfg.Get("SessionEncryption", ""),
-                SessionIV = Convert.FromBase64String(cfg.Get("IV", "")),
-                SessionKey = Convert.FromBase64String(cfg.Get("SessionKey", "")),
-                PublicKey = Convert.FromBase64String(cfg.Get("PublicKey", ""))
-            };
+                return new Printout.EncryptionDetails()
+                {
+                    PublicEncryption = cfg.Get("PublicEncryption", ""),
+                    SessionEncryption = cfg.Get("SessionEncryption", ""),
+                    SessionIV = Convert.FromBase64String(cfg.Get("IV", "")),
+                    SessionKey = Convert.FromBase64String(cfg.Get("SessionKey", "")),
+                    PublicKey = Convert.FromBase64String(cfg.Get("PublicKey", ""))
+                };
+            }
+            catch (FormatException ex)
+            {
+                throw new CorruptPrintoutException("Encryption details are not valid base64", ex);
+            }
         }
 
         /// <summary>
@@ -543,6 +557,12 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Services
 
             foreach (var unsentDir in GetUnsentFolders())
             {
+                // A configured user without an Unsent folder has nothing to purge.
+                if (!unsentDir.Exists)
+                {
+                    continue;
+                }
+
                 // GetFiles here reads only the top level of Unsent; files in subfolders stay where
                 // they are.
                 foreach (var file in unsentDir.GetFiles())
@@ -564,8 +584,16 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Services
             // get dir path
             var dir = new DirectoryInfo(Path.GetDirectoryName(iniFileFullName));
 
+            // files that start with the base name of a longer named printout in the same folder
+            // belong to that printout, e.g. b10.xml to b10.ini and not to b1.ini
+            var otherPrintouts = dir.EnumerateFiles(baseName + "*.ini")
+                .Select(x => Path.GetFileNameWithoutExtension(x.Name))
+                .Where(x => x.Length > baseName.Length)
+                .ToList();
+
             // find and delete all files with same base name as the specified ini file
-            foreach (var file in dir.EnumerateFiles(baseName + "*.*"))
+            foreach (var file in dir.EnumerateFiles(baseName + "*.*")
+                .Where(x => !otherPrintouts.Any(other => x.Name.StartsWith(other, StringComparison.OrdinalIgnoreCase))))
             {
                 DeleteFile(file.FullName);
             }
