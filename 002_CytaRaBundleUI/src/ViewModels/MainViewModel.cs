@@ -165,9 +165,10 @@ namespace CytaRa.BundleUI.ViewModels
                     WixBA.Dispatcher.InvokeShutdown();
                 }
 
-                // The app is started only in non-full modes, after a failed apply as well as a
-                // successful one.
-                if (RunAppOnExit)
+                // The app is started only in non-full modes, after a successful install or repair,
+                // as a failed apply or an uninstall leaves no app to start.
+                if (RunAppOnExit && e.Status >= 0
+                    && (_planAction == LaunchAction.Install || _planAction == LaunchAction.Repair))
                 {
                     #region Launch application
                     WixBA.Model.Engine.Log(LogLevel.Standard, "Launching application");
