@@ -31,7 +31,8 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Services
         #endregion
 
         /// <summary>
-        /// Loads ALL printout files from disk - any and all files directly in an Unsent folder which has the extension .ini. 
+        /// Loads ALL printout files from disk - any and all files which has the extension .ini,
+        /// directly in each Unsent folder.
         /// </summary>
         /// <returns></returns>
         public List<Printout> LoadUnsentPrintouts(bool loadPrintFiles, bool loadLogFiles)
