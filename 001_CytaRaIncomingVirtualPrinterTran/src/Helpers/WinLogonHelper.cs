@@ -17,7 +17,7 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Helpers
             // whole.
             var parts = WindowsIdentity.GetCurrent().Name.Split('\\');
             var username = "";
-            foreach (var string_part in parts) username = string_part;
+            foreach (var part in parts) username = part;
             return username;
         }
     }
