@@ -77,7 +77,7 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Pages
                 // Only communication and undefined failures open the status page; wrong
                 // credentials and a missing company only show the message.
                 if (ex.Error == LoginError.CommunicationError || ex.Error == LoginError.Undefined)
-                    OpenOperationStatusWebPageAsync();
+                    OpenOperationStatusWebPage();
                 return;
             }
             finally
@@ -148,7 +148,7 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Pages
             }
         }
 
-        private void OpenOperationStatusWebPageAsync()
+        private void OpenOperationStatusWebPage()
         {
             var uri = ConfigurationManager.AppSettings["OperationStatusPageUri"];
             // With no status page configured nothing is opened.
