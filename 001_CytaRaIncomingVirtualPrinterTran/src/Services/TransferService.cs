@@ -23,14 +23,14 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Services
     public class TransferService
     {
         private readonly int _userId;
-        private readonly int _orgid;
+        private readonly int _orgId;
         private readonly string _vpVersion;
         private readonly string _taVersion;
 
-        public TransferService(int userId, int orgid)
+        public TransferService(int userId, int orgId)
         {
             _userId = userId;
-            _orgid = orgid;
+            _orgId = orgId;
             _vpVersion = VersionHelper.GetVirtualPrinterVersion()?.ToString();
             _taVersion = VersionHelper.GetTransferAppVersion()?.ToString();
         }
@@ -165,7 +165,7 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Services
                 XmlFile = CreateFileDetails(printout.XmlFile),
                 IniFile = CreateFileDetails(printout.IniFile),
                 UserId = _userId,
-                OrgId = _orgid,
+                OrgId = _orgId,
                 TotalNumPages = printout.TotalPages
             };
 
@@ -177,7 +177,7 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Services
             var args = new UploadEnhancedMetaFileArgument
             {
                 TransferId = transferId,
-                OrgId = _orgid,
+                OrgId = _orgId,
                 UserId = _userId,
                 EnhancedMetaFile = CreateFileDetails(enhancedMetaFile)
             };
@@ -190,7 +190,7 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Services
             var args = new UploadLogFileArgument
             {
                 TransferId = transferId,
-                OrgId = _orgid,
+                OrgId = _orgId,
                 UserId = _userId,
                 LogFile = CreateFileDetails(logFile),
             };
@@ -206,7 +206,7 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Services
             var args = new UploadInvoiceImageAttachmentsArgument
             {
                 TransferId = transferId,
-                OrgId = _orgid,
+                OrgId = _orgId,
                 UserId = _userId,
                 ClientCultureCode = System.Globalization.CultureInfo.CurrentUICulture.Name,
                 TiffFiles = fileDetails
@@ -224,7 +224,7 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Services
             var args = new CompleteTransferArgument()
             {
                 TransferId = transferId,
-                SenderOrgId = _orgid,
+                SenderOrgId = _orgId,
                 UserId = _userId,
                 Name = printout.Name,
                 PrintedAt = printout.CreationTime,
