@@ -107,19 +107,19 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Services
             }
             catch (TransferFileException e)
             {
-                throw new Exceptions.TransferException(GetTransferFileExceptionText(printout,e.Error), e, GetTransferFileExceptionType(e.Error));
+                throw new TransferException(GetTransferFileExceptionText(printout,e.Error), e, GetTransferFileExceptionType(e.Error));
             }
             catch (TransferApiRequestException e)
             {
-                throw new Exceptions.TransferException(Texts.Global_UnableToContactCytaRa, e, TransferExceptionType.CommunicationError);
+                throw new TransferException(Texts.Global_UnableToContactCytaRa, e, TransferExceptionType.CommunicationError);
             }
             catch (TransferApiTimeoutException e)
             {
-                throw new Exceptions.TransferException(Texts.Global_UnableToContactCytaRa, e, TransferExceptionType.CommunicationError);
+                throw new TransferException(Texts.Global_UnableToContactCytaRa, e, TransferExceptionType.CommunicationError);
             }
             catch (Exception e)
             {
-                throw new Exceptions.TransferException(Texts.Transfer_UnableToTransferPrintouts, e, TransferExceptionType.InternalError);
+                throw new TransferException(Texts.Transfer_UnableToTransferPrintouts, e, TransferExceptionType.InternalError);
             }
         }
 
