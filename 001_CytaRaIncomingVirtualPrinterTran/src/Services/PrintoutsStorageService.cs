@@ -43,10 +43,9 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Services
 
                 // Printouts from all matched folders are joined in the order the folders appear in
                 // dirs.ini.
-                var printouts = unsentFolders
+                return unsentFolders
                     .SelectMany(unsentDir => LoadUnsentPrintouts(unsentDir, loadPrintFiles, loadLogFiles))
                     .ToList();
-                return printouts;
             }
             catch (IOException ex)
             {
@@ -84,7 +83,7 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Services
             var allUsers = RegistryHelper.GetSendPrintoutsFromAllUsers();
 
             // Only use the current user to get printouts
-            // unless SendPrintOutsFromAllUsers is set to yes in HKLM\SOFTWARE\CytaRa\Virtual Printer
+            // unless the DWORD SendBatchesFromAllUsers is 1 in HKLM\Software\CytaRa Torralio\ClientApp
             var fileName = Path.Combine(ApplicationConstants.VirtualPrinterDataDirectory, "dirs.ini");
             // Without dirs.ini no folders are returned, so loading and purging find nothing.
             if (File.Exists(fileName))
@@ -277,7 +276,7 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Services
         private IniConfigSource ReadIniConfig(FileInfo iniFile)
         {
             //read the ini file using the default encoding
-            //if the encoding is not known it will be guessed based on the byte-order mark。
+            //if the encoding is not known it will be guessed based on the byte-order mark.
             try
             {
                 // OpenRead's stream is owned by the reader and closed with it.
@@ -610,7 +609,7 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Services
             }
             try
             {
-                System.IO.File.Delete(file);
+                File.Delete(file);
             }
             catch (IOException ex)
             {
