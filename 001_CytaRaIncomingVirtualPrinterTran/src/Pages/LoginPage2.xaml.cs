@@ -8,7 +8,6 @@ using CytaRa.Incoming.VirtualPrinter.TransferApp.Resources;
 using CytaRa.Incoming.VirtualPrinter.TransferApp.Services;
 using IdentityModel.OidcClient;
 using CytaRa.Incoming.VirtualPrinter.TransferApi.Contract.Results;
-using CytaRa.Incoming.VirtualPrinter.TransferApp.Pages;
 using LoginResult = IdentityModel.OidcClient.LoginResult;
 
 
@@ -67,7 +66,7 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Pages
             versionCheck = await _loginService.CheckVersionAsync(organizations.Select(x => x.OrganizationId).ToList());
             
             if (versionCheck.UpdateRequired) {
-                var downloadUpdatePage = new DownloadUpdatePage(new System.Uri(versionCheck.DownloadUpdateUri));
+                var downloadUpdatePage = new DownloadUpdatePage(new Uri(versionCheck.DownloadUpdateUri));
                 NavigationService?.Navigate(downloadUpdatePage);
                 return;
             }
