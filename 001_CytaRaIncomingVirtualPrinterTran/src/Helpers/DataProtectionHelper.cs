@@ -33,9 +33,8 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Helpers
                 if (string.IsNullOrEmpty(credential)) return null;
                 // CurrentUser scope means only the same Windows account can decrypt the result,
                 // and the Base64 text fits a registry string value.
-                var credBytes = Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(credential),
+                return Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(credential),
                     _entropy, DataProtectionScope.CurrentUser));
-                return credBytes;
             }
 
             /// <summary>

@@ -38,8 +38,7 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Helpers
             {
                 var companyIdDecrypted = DataProtectionHelper.CurrentUser.Unprotect(companyIdEncrypted);
                 // Decrypted text that is not a whole number gives null rather than throwing.
-                var result = int.TryParse(companyIdDecrypted, out var cId) ? cId : default(int?);
-                return result;
+                return int.TryParse(companyIdDecrypted, out var cId) ? cId : default(int?);
             }
             catch (Exception ex)
             {
@@ -84,8 +83,7 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Helpers
             if (string.IsNullOrEmpty(usernameEncrypted)) return null;
             try
             {
-                var username = DataProtectionHelper.CurrentUser.Unprotect(usernameEncrypted);
-                return username;
+                return DataProtectionHelper.CurrentUser.Unprotect(usernameEncrypted);
             }
             catch (Exception ex)
             {
@@ -128,8 +126,7 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Helpers
             if (string.IsNullOrEmpty(passwordEncrypted)) return null;
             try
             {
-                var password = DataProtectionHelper.CurrentUser.Unprotect(passwordEncrypted);
-                return password;
+                return DataProtectionHelper.CurrentUser.Unprotect(passwordEncrypted);
             }
             catch (Exception ex)
             {
