@@ -41,10 +41,8 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Pages
             {
                 // Either value can come back null when nothing was stored or decryption failed;
                 // the boxes then stay empty.
-                var rememberUserName = RegistryHelper.GetUserName();
-                var rememberPassword = RegistryHelper.GetPassword();
-                tbUserName.Text = rememberUserName;
-                pbPassword.Password = rememberPassword;
+                tbUserName.Text = RegistryHelper.GetUserName();
+                pbPassword.Password = RegistryHelper.GetPassword();
             }
 
             cbRemember.IsChecked = rememberUserCredentials;

@@ -245,8 +245,7 @@ namespace CytaRa.Incoming.VirtualPrinter.TransferApp.Pages
             try
             {
                 CursorHelper.EnableWaitCursor();
-                var startInfo = new ProcessStartInfo(webUri);
-                Process.Start(startInfo);
+                Process.Start(new ProcessStartInfo(webUri));
             }
             catch (Exception e)
             {
